@@ -68,9 +68,9 @@ namespace LicensingMigrationCheckTool
 				Environment.Exit(0);
 			}
 
-			// NeedsMigration returns false when either license folder holds a .lic file, so a
-			// machine with licenses exits here with code 1 before the network is tried; only a
-			// machine with no license files reaches the online check.
+			// NeedsMigration returns false when neither license folder holds a .lic file, so a
+			// fresh install exits here with code 1 before the network is tried; only a machine
+			// with licenses to migrate reaches the online check.
 			if (!checker.NeedsMigration())
 			{
 				Console.WriteLine("Fresh install -> returnCodes.kHostMigrated");

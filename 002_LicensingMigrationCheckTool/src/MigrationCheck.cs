@@ -84,9 +84,9 @@ namespace LicensingMigrationCheckTool
 		}
 
         /// <summary>
-        /// Returns true only when neither the IRU nor the ILU license folder holds a matching file,
-        /// so it reports whether both are empty. A file counts when its path ends with .lic,
-        /// compared case-sensitively, and not with Ixlevik.lic; a missing folder counts as empty.
+        /// Returns true when the IRU or the ILU license folder holds a matching file, that is when
+        /// there are licenses to migrate. A file counts when its path ends with .lic, compared
+        /// case-sensitively, and not with Ixlevik.lic; a missing folder counts as empty.
         /// </summary>
         public bool NeedsMigration()
         {
@@ -114,7 +114,7 @@ namespace LicensingMigrationCheckTool
 				iluLicenses = new List<string>(Directory.GetFiles(basePath + ILU_LICENSES_BASE_DIR, "*.*").Where(s => s.EndsWith(".lic") && !s.EndsWith("Ixlevik.lic")));
             }
 
-			bool retVal = (iruLicenses.Count == 0) && (iluLicenses.Count == 0);
+			bool retVal = (iruLicenses.Count > 0) || (iluLicenses.Count > 0);
 			App.LOGGER.WriteMessage(">> NeedsMigration");
 			App.LOGGER.WriteMessage($"Discovered IRU Licenses = \n\t{string.Join("\n", iruLicenses)}");
 			App.LOGGER.WriteMessage($"Discovered ILU Licenses = \n\t{string.Join("\n", iluLicenses)}");

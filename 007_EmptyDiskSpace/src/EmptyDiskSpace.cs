@@ -19,9 +19,9 @@ namespace EmptyDiskSpace {
 
                     foreach (string subkey in key.GetSubKeyNames())
                     {
-                        // The match is case-sensitive and substring-based, so any subkey name
-                        // containing either word is scanned.
-                        if (subkey.Contains("IxNetwork") || subkey.Contains("IxLoad"))
+                        // The match is substring-based and, like registry key names, ignores
+                        // case, so any subkey name containing either word is scanned.
+                        if (subkey.IndexOf("IxNetwork", StringComparison.OrdinalIgnoreCase) >= 0 || subkey.IndexOf("IxLoad", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
                             RegistryKey subKeyVal = Registry.LocalMachine.OpenSubKey(path + "\\" + subkey);
                             foreach (string subsubkey in subKeyVal.GetSubKeyNames())
@@ -36,16 +36,17 @@ namespace EmptyDiskSpace {
                                     bool found = false;
                                     foreach(string m in items)
                                     {
-                                        // Only the text before the first backslash is kept, plus a
-                                        // backslash, so "D:\Program Files\App" becomes "D:\", the
-                                        // same form DriveInfo.Name uses.
-                                        if(m.Equals(homeDir.Split('\\')[0] + "\\"))
+                                        // Only the text before the first directory separator is
+                                        // kept, plus the separator, so "D:\Program Files\App"
+                                        // becomes "D:\" and "/opt/App" becomes "/", the same form
+                                        // DriveInfo.Name uses.
+                                        if(m.Equals(homeDir.Split(Path.DirectorySeparatorChar)[0] + Path.DirectorySeparatorChar))
                                         {
                                             found = true;
                                         }
                                     }
                                     if(!found)
-                                        items.Add(homeDir.Split('\\')[0] + "\\");
+                                        items.Add(homeDir.Split(Path.DirectorySeparatorChar)[0] + Path.DirectorySeparatorChar);
                                 }
                             }
                         }
