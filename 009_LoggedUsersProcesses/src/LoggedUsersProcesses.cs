@@ -33,40 +33,41 @@ namespace LoggedUsersProcesses
 
         /// <summary>
         /// Reading MainModule throws for processes whose modules cannot be read, so DoWork catches
-        /// and skips them. Empty fields are left out of the report.
+        /// and skips them. Empty fields, and those a file without version information leaves null,
+        /// are left out of the report.
         /// </summary>
         private string GetProcessInfo(Process process)
         {
             var processInfo = new StringBuilder();
-            if (process.MainModule.FileVersionInfo.FileName.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.FileName))
             {
                 processInfo.AppendFormat("File:                {0}\n", process.MainModule.FileVersionInfo.FileName);
             }
-            if (process.MainModule.FileVersionInfo.InternalName.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.InternalName))
             {
                 processInfo.AppendFormat("InternalName:        {0}\n", process.MainModule.FileVersionInfo.InternalName);
             }
-            if (process.MainModule.FileVersionInfo.OriginalFilename.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.OriginalFilename))
             {
                 processInfo.AppendFormat("OriginalFilename:    {0}\n", process.MainModule.FileVersionInfo.OriginalFilename);
             }
-            if (process.MainModule.FileVersionInfo.FileVersion.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.FileVersion))
             {
                 processInfo.AppendFormat("FileVersion:         {0}\n", process.MainModule.FileVersionInfo.FileVersion);
             }
-            if (process.MainModule.FileVersionInfo.FileDescription.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.FileDescription))
             {
                 processInfo.AppendFormat("FileDescription:     {0}\n", process.MainModule.FileVersionInfo.FileDescription);
             }
-            if (process.MainModule.FileVersionInfo.ProductName.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.ProductName))
             {
                 processInfo.AppendFormat("Product:             {0}\n", process.MainModule.FileVersionInfo.ProductName);
             }
-            if (process.MainModule.FileVersionInfo.ProductVersion.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.ProductVersion))
             {
                 processInfo.AppendFormat("ProductVersion:      {0}\n", process.MainModule.FileVersionInfo.ProductVersion);
             }
-            if (process.MainModule.FileVersionInfo.Language.Length != 0)
+            if (!string.IsNullOrEmpty(process.MainModule.FileVersionInfo.Language))
             {
                 processInfo.AppendFormat("Language:            {0}\n", process.MainModule.FileVersionInfo.Language);
             }
