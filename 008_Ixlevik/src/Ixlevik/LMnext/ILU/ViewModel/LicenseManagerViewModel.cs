@@ -99,10 +99,10 @@ namespace Ixlevik.LMnext.ILU.ViewModel
                         });
                     }
 
-                    // HostId is written to the field, not the worker argument; if the selection
-                    // changed while this ran, the newer server receives this host's id. The
+                    // HostId is written to the worker argument, the server this ran for, so a
+                    // selection change meanwhile cannot give the newer server this host's id. The
                     // notification is raised from the worker thread.
-                    _activeLicenseServer.HostId = ClientProxy.Instance.GetHostId(licenseServerViewModel.LicenseServer.Host);
+                    licenseServerViewModel.HostId = ClientProxy.Instance.GetHostId(licenseServerViewModel.LicenseServer.Host);
                     OnPropertyChanged("ActiveLicenseServer");
                 };
                 setCurrentUserInfoWorker.RunWorkerAsync(value);                
