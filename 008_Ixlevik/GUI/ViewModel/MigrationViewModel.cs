@@ -133,9 +133,9 @@ namespace Ixlevik.LMnext.GUI.ViewModel
 
         /// <summary>
         /// The migration window hides and the modal progress window stays up until the migration
-        /// ends. Success closes the migration window, which closes the progress window too (the
-        /// manager then starts, report first); failure brings the migration window back and shows
-        /// the error.
+        /// ends. Success closes the progress window, whose closing starts the manager (report
+        /// first), then the migration window; failure hides the progress window, brings the
+        /// migration window back for another try and shows the error.
         /// </summary>
         private void migrate()
         {
@@ -147,6 +147,7 @@ namespace Ixlevik.LMnext.GUI.ViewModel
                 if (result.Status)
                 {
                     m_migrationReportDue = true;
+                    CloseMigrationProgressWindowAction();
                     CloseMigrationWindowAction();
                 }
                 else

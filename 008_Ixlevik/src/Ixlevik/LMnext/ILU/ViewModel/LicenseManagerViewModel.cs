@@ -1110,6 +1110,19 @@ namespace Ixlevik.LMnext.ILU.ViewModel
                     StartManagerWindow();
                 };
             }
+            else
+            {
+                // With -migrationHelp the program ends with the migration window, unless a
+                // migration started the manager: a progress window left hidden by a failed
+                // migration is closed too, and starts nothing.
+                m_migrationWindow.Closing += delegate (object sender, System.ComponentModel.CancelEventArgs e)
+                {
+                    if (m_migrationProgressWindow != null)
+                    {
+                        m_migrationProgressWindow.Close();
+                    }
+                };
+            }
 
             m_migrationWindow.Show();
             MigrationViewModel.GetOfflineMigrationData();
@@ -1123,13 +1136,14 @@ namespace Ixlevik.LMnext.ILU.ViewModel
                 m_migrationProgressWindow.DataContext = MigrationViewModel;
                 m_migrationProgressWindow.Closing += delegate (object sender, System.ComponentModel.CancelEventArgs e)
                 {
-                    // Closing is refused while migration runs; otherwise the manager window
-                    // starts, which also covers a user cancelling the migration.
+                    // Closing is refused while migration runs; after a successful migration the
+                    // manager window starts, report first. A user who cancels the migration gets
+                    // the manager from the migration window's closing, except with -migrationHelp.
                     e.Cancel = MigrationViewModel.MigrationRunning;
 
-                    if (e.Cancel == false)
+                    if (e.Cancel == false && MigrationViewModel.ShowMigrationReport())
                     {
-                        StartManagerWindow(); //in case the user canceled migration ILU should load 
+                        StartManagerWindow();
                     }
                 };
 
