@@ -13,9 +13,9 @@ namespace DirectXVersion
 
             using (Microsoft.Win32.RegistryKey localKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\DirectX"))
             {
-                // A missing "Version" value or a non-string value yields null, so callers can
-                // receive null instead of the empty string.
-                output = localKey.GetValue("Version") as string;
+                // A missing key, a missing "Version" value or a non-string value yields null, so
+                // callers can receive null instead of the empty string.
+                output = localKey?.GetValue("Version") as string;
             }
 
             return output;

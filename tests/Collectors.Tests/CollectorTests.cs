@@ -20,8 +20,11 @@ namespace Collectors.Tests
         }
 
         [Fact]
-        public void MissingOrNonStringVersionGivesNull()
+        public void MissingKeyOrVersionOrNonStringVersionGivesNull()
         {
+            TestRegistry.Delete(Registry.LocalMachine, Key);
+            Assert.Null(new DirectXVersion.DirectXVersion().DoWork());
+
             TestRegistry.Fresh(Registry.LocalMachine, Key).Dispose();
             Assert.Null(new DirectXVersion.DirectXVersion().DoWork());
 
