@@ -1078,10 +1078,11 @@ namespace Ixlevik.LMnext.ILU.ViewModel
         private void showMigrationWindow(bool showMigrationHelp)       
         {
             // The migration window and its actions are created once and reused for help and for
-            // the startup flow.
+            // the startup flow, until the window closes.
             if (m_migrationWindow == null)
             {
                 m_migrationWindow = new MigrationWindow();
+                m_migrationWindow.Closed += delegate { m_migrationWindow = null; };
 
                 MigrationViewModel.ShowMigrationWindowAction = () => { m_migrationWindow.Show(); };
                 MigrationViewModel.HideMigrationWindowAction = () => { m_migrationWindow.Hide(); };
@@ -1097,8 +1098,8 @@ namespace Ixlevik.LMnext.ILU.ViewModel
 
             if (showMigrationHelp == false)
             {
-                // A new Closing handler is added on every non-help call, so each later close runs
-                // StartManagerWindow once per handler added.
+                // A new Closing handler is added on every non-help call; the manager starts only
+                // from the first one that runs.
                 m_migrationWindow.Closing += delegate (object sender, System.ComponentModel.CancelEventArgs e)
                 {
                     if (m_migrationProgressWindow != null)
@@ -1107,7 +1108,12 @@ namespace Ixlevik.LMnext.ILU.ViewModel
                         m_migrationProgressWindow = null;
                     }
 
-                    StartManagerWindow();
+                    // A successful migration started the manager already, from the progress
+                    // window's closing.
+                    if (ShowManagerWindowAction == null)
+                    {
+                        StartManagerWindow();
+                    }
                 };
             }
             else
@@ -1134,6 +1140,7 @@ namespace Ixlevik.LMnext.ILU.ViewModel
             {
                 m_migrationProgressWindow = new MigrationProgressWindow();
                 m_migrationProgressWindow.DataContext = MigrationViewModel;
+                m_migrationProgressWindow.Closed += delegate { m_migrationProgressWindow = null; };
                 m_migrationProgressWindow.Closing += delegate (object sender, System.ComponentModel.CancelEventArgs e)
                 {
                     // Closing is refused while migration runs; after a successful migration the
