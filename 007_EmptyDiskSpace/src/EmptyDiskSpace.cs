@@ -23,30 +23,34 @@ namespace EmptyDiskSpace {
                         // case, so any subkey name containing either word is scanned.
                         if (subkey.IndexOf("IxNetwork", StringComparison.OrdinalIgnoreCase) >= 0 || subkey.IndexOf("IxLoad", StringComparison.OrdinalIgnoreCase) >= 0)
                         {
-                            RegistryKey subKeyVal = Registry.LocalMachine.OpenSubKey(path + "\\" + subkey);
-                            foreach (string subsubkey in subKeyVal.GetSubKeyNames())
+                            using (RegistryKey subKeyVal = Registry.LocalMachine.OpenSubKey(path + "\\" + subkey))
                             {
-                                RegistryKey homeDirKey = Registry.LocalMachine.OpenSubKey(path + "\\" + subkey + "\\" + subsubkey + "\\" + "InstallInfo");
-                                if (homeDirKey != null && homeDirKey.GetValue("HomeDir") != null)
-                                {                        
-                                   
-                                    string homeDir = (string)homeDirKey.GetValue("HomeDir");
-                                    // Several installs on one drive yield the same root, and this
-                                    // scan keeps each drive listed once, in first-seen order.
-                                    bool found = false;
-                                    foreach(string m in items)
+                                foreach (string subsubkey in subKeyVal.GetSubKeyNames())
+                                {
+                                    using (RegistryKey homeDirKey = Registry.LocalMachine.OpenSubKey(path + "\\" + subkey + "\\" + subsubkey + "\\" + "InstallInfo"))
                                     {
-                                        // Only the text before the first directory separator is
-                                        // kept, plus the separator, so "D:\Program Files\App"
-                                        // becomes "D:\" and "/opt/App" becomes "/", the same form
-                                        // DriveInfo.Name uses.
-                                        if(m.Equals(homeDir.Split(Path.DirectorySeparatorChar)[0] + Path.DirectorySeparatorChar))
-                                        {
-                                            found = true;
+                                        if (homeDirKey != null && homeDirKey.GetValue("HomeDir") != null)
+                                        {                        
+                                   
+                                            string homeDir = (string)homeDirKey.GetValue("HomeDir");
+                                            // Several installs on one drive yield the same root, and this
+                                            // scan keeps each drive listed once, in first-seen order.
+                                            bool found = false;
+                                            foreach(string m in items)
+                                            {
+                                                // Only the text before the first directory separator is
+                                                // kept, plus the separator, so "D:\Program Files\App"
+                                                // becomes "D:\" and "/opt/App" becomes "/", the same form
+                                                // DriveInfo.Name uses.
+                                                if(m.Equals(homeDir.Split(Path.DirectorySeparatorChar)[0] + Path.DirectorySeparatorChar))
+                                                {
+                                                    found = true;
+                                                }
+                                            }
+                                            if(!found)
+                                                items.Add(homeDir.Split(Path.DirectorySeparatorChar)[0] + Path.DirectorySeparatorChar);
                                         }
                                     }
-                                    if(!found)
-                                        items.Add(homeDir.Split(Path.DirectorySeparatorChar)[0] + Path.DirectorySeparatorChar);
                                 }
                             }
                         }
