@@ -55,13 +55,13 @@ namespace LicensingMigrationCheckTool
                     }
 
                     // MigrationResult, <IsRehosted> true, <Status>true
-                    if (fileContent.IndexOf(@"<MigrationResult") > 0
-						&& fileContent.IndexOf(@"<IsRehosted>true") > 0
-					    && fileContent.IndexOf(@"<Status>true") > 0)
+                    if (fileContent.IndexOf(@"<MigrationResult") >= 0
+						&& fileContent.IndexOf(@"<IsRehosted>true") >= 0
+					    && fileContent.IndexOf(@"<Status>true") >= 0)
                     {
-					    // Reached only when all three markers appear after the first character of
-					    // the file; IndexOf returns -1 for a missing marker, and a marker at
-					    // position 0 also fails the test.
+					    // Reached only when all three markers appear in the file; IndexOf returns
+					    // -1 for a missing marker, and 0 for a root element with no XML
+					    // declaration before it.
 					    isHostMigrated = true;
 				    }
 				    else
