@@ -94,8 +94,8 @@ namespace Ixlevik.Valdelin.StackManager
 				// The Changing handlers run synchronously before the store, and only when the
 				// current context has not disabled events. An exception thrown by a handler leaves
 				// the stored value unchanged.
-				if( Event_ResolveDnsChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_ResolveDnsChanging(this, new ValueChangeEvent(m_resolveDns.Name, oldValue, value));
+				if( EventResolveDnsChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventResolveDnsChanging(this, new ValueChangeEvent(m_resolveDns.Name, oldValue, value));
 				}
 		
 				// The value is stored before the Changed event is dispatched, so Changed handlers
@@ -105,19 +105,13 @@ namespace Ixlevik.Valdelin.StackManager
 				// The Changed event is handed to the execution context rather than invoked
 				// directly. Unlike Changing, it is not gated on DisableEvents here, so any
 				// filtering of it is left to ProcessEvent.
-				if( Event_ResolveDnsChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_ResolveDnsChanged, this, new ValueChangeEvent(m_resolveDns.Name, oldValue, value));
+				if( EventResolveDnsChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventResolveDnsChanged, this, new ValueChangeEvent(m_resolveDns.Name, oldValue, value));
 				}
 			}
 		}
-		/// <summary>
-		/// The add and remove accessors swap the delegate with a compare-and-exchange loop instead
-		/// of a lock. If another thread changes the handler list between the read and the exchange,
-		/// the exchange returns that newer list, the loop retries against it, and neither
-		/// subscription is lost. Every event accessor below follows the same pattern.
-		/// </summary>
-		public event ValueChangeHandler EventResolveDnsChanging { add { ValueChangeHandler oldDelegate, c = Event_ResolveDnsChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ResolveDnsChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_ResolveDnsChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ResolveDnsChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventResolveDnsChanged { add { ValueChangeHandler oldDelegate, c = Event_ResolveDnsChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ResolveDnsChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_ResolveDnsChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ResolveDnsChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventResolveDnsChanging;
+		public event ValueChangeHandler EventResolveDnsChanged;
 	
 		/// <summary>
 		/// The first Choices entry is selected by false and the second by true.
@@ -139,19 +133,19 @@ namespace Ixlevik.Valdelin.StackManager
 				InitOnce();
 				object oldValue = m_isClassicNaptr.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_IsClassicNaptrChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_IsClassicNaptrChanging(this, new ValueChangeEvent(m_isClassicNaptr.Name, oldValue, value));
+				if( EventIsClassicNaptrChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventIsClassicNaptrChanging(this, new ValueChangeEvent(m_isClassicNaptr.Name, oldValue, value));
 				}
 		
 				m_isClassicNaptr.Value = value;
 		
-				if( Event_IsClassicNaptrChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_IsClassicNaptrChanged, this, new ValueChangeEvent(m_isClassicNaptr.Name, oldValue, value));
+				if( EventIsClassicNaptrChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventIsClassicNaptrChanged, this, new ValueChangeEvent(m_isClassicNaptr.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventIsClassicNaptrChanging { add { ValueChangeHandler oldDelegate, c = Event_IsClassicNaptrChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_IsClassicNaptrChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_IsClassicNaptrChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_IsClassicNaptrChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventIsClassicNaptrChanged { add { ValueChangeHandler oldDelegate, c = Event_IsClassicNaptrChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_IsClassicNaptrChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_IsClassicNaptrChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_IsClassicNaptrChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventIsClassicNaptrChanging;
+		public event ValueChangeHandler EventIsClassicNaptrChanged;
 	
 		[SerializableProperty]
 		[Help("Use EDNS")]
@@ -165,19 +159,19 @@ namespace Ixlevik.Valdelin.StackManager
 				InitOnce();
 				object oldValue = m_useEdns.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_UseEdnsChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_UseEdnsChanging(this, new ValueChangeEvent(m_useEdns.Name, oldValue, value));
+				if( EventUseEdnsChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventUseEdnsChanging(this, new ValueChangeEvent(m_useEdns.Name, oldValue, value));
 				}
 		
 				m_useEdns.Value = value;
 		
-				if( Event_UseEdnsChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_UseEdnsChanged, this, new ValueChangeEvent(m_useEdns.Name, oldValue, value));
+				if( EventUseEdnsChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventUseEdnsChanged, this, new ValueChangeEvent(m_useEdns.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventUseEdnsChanging { add { ValueChangeHandler oldDelegate, c = Event_UseEdnsChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseEdnsChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_UseEdnsChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseEdnsChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventUseEdnsChanged { add { ValueChangeHandler oldDelegate, c = Event_UseEdnsChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseEdnsChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_UseEdnsChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseEdnsChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventUseEdnsChanging;
+		public event ValueChangeHandler EventUseEdnsChanged;
 	
 		/// <summary>
 		/// The default of 1280 lies inside the validated range of 512 to 4096. Changing the bounds
@@ -199,19 +193,19 @@ namespace Ixlevik.Valdelin.StackManager
 				// Equal values count as equal only when both boxes hold the same type.
 				object oldValue = m_ednsReceiveBufferSize.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_EdnsReceiveBufferSizeChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_EdnsReceiveBufferSizeChanging(this, new ValueChangeEvent(m_ednsReceiveBufferSize.Name, oldValue, value));
+				if( EventEdnsReceiveBufferSizeChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventEdnsReceiveBufferSizeChanging(this, new ValueChangeEvent(m_ednsReceiveBufferSize.Name, oldValue, value));
 				}
 		
 				m_ednsReceiveBufferSize.Value = value;
 		
-				if( Event_EdnsReceiveBufferSizeChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_EdnsReceiveBufferSizeChanged, this, new ValueChangeEvent(m_ednsReceiveBufferSize.Name, oldValue, value));
+				if( EventEdnsReceiveBufferSizeChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventEdnsReceiveBufferSizeChanged, this, new ValueChangeEvent(m_ednsReceiveBufferSize.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventEdnsReceiveBufferSizeChanging { add { ValueChangeHandler oldDelegate, c = Event_EdnsReceiveBufferSizeChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_EdnsReceiveBufferSizeChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_EdnsReceiveBufferSizeChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_EdnsReceiveBufferSizeChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventEdnsReceiveBufferSizeChanged { add { ValueChangeHandler oldDelegate, c = Event_EdnsReceiveBufferSizeChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_EdnsReceiveBufferSizeChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_EdnsReceiveBufferSizeChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_EdnsReceiveBufferSizeChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventEdnsReceiveBufferSizeChanging;
+		public event ValueChangeHandler EventEdnsReceiveBufferSizeChanged;
 	
 		[SerializableProperty]
 		[DefaultValue(false)]
@@ -225,19 +219,19 @@ namespace Ixlevik.Valdelin.StackManager
 				InitOnce();
 				object oldValue = m_cacheReplies.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_CacheRepliesChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_CacheRepliesChanging(this, new ValueChangeEvent(m_cacheReplies.Name, oldValue, value));
+				if( EventCacheRepliesChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventCacheRepliesChanging(this, new ValueChangeEvent(m_cacheReplies.Name, oldValue, value));
 				}
 		
 				m_cacheReplies.Value = value;
 		
-				if( Event_CacheRepliesChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_CacheRepliesChanged, this, new ValueChangeEvent(m_cacheReplies.Name, oldValue, value));
+				if( EventCacheRepliesChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventCacheRepliesChanged, this, new ValueChangeEvent(m_cacheReplies.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventCacheRepliesChanging { add { ValueChangeHandler oldDelegate, c = Event_CacheRepliesChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_CacheRepliesChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_CacheRepliesChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_CacheRepliesChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventCacheRepliesChanged { add { ValueChangeHandler oldDelegate, c = Event_CacheRepliesChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_CacheRepliesChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_CacheRepliesChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_CacheRepliesChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventCacheRepliesChanging;
+		public event ValueChangeHandler EventCacheRepliesChanged;
 	
 		[SerializableProperty]
 		[Help("Use Additional Records if included by the server to avoid doing redundant A/AAAA queries")]
@@ -251,19 +245,19 @@ namespace Ixlevik.Valdelin.StackManager
 				InitOnce();
 				object oldValue = m_useAdditionalRecords.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_UseAdditionalRecordsChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_UseAdditionalRecordsChanging(this, new ValueChangeEvent(m_useAdditionalRecords.Name, oldValue, value));
+				if( EventUseAdditionalRecordsChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventUseAdditionalRecordsChanging(this, new ValueChangeEvent(m_useAdditionalRecords.Name, oldValue, value));
 				}
 		
 				m_useAdditionalRecords.Value = value;
 		
-				if( Event_UseAdditionalRecordsChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_UseAdditionalRecordsChanged, this, new ValueChangeEvent(m_useAdditionalRecords.Name, oldValue, value));
+				if( EventUseAdditionalRecordsChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventUseAdditionalRecordsChanged, this, new ValueChangeEvent(m_useAdditionalRecords.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventUseAdditionalRecordsChanging { add { ValueChangeHandler oldDelegate, c = Event_UseAdditionalRecordsChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseAdditionalRecordsChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_UseAdditionalRecordsChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseAdditionalRecordsChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventUseAdditionalRecordsChanged { add { ValueChangeHandler oldDelegate, c = Event_UseAdditionalRecordsChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseAdditionalRecordsChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_UseAdditionalRecordsChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseAdditionalRecordsChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventUseAdditionalRecordsChanging;
+		public event ValueChangeHandler EventUseAdditionalRecordsChanged;
 	
 		[SerializableProperty]
 		[Help("Use TCP connections for DNS queries instead of UDP packets")]
@@ -277,19 +271,19 @@ namespace Ixlevik.Valdelin.StackManager
 				InitOnce();
 				object oldValue = m_useTcp.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_UseTcpChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_UseTcpChanging(this, new ValueChangeEvent(m_useTcp.Name, oldValue, value));
+				if( EventUseTcpChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventUseTcpChanging(this, new ValueChangeEvent(m_useTcp.Name, oldValue, value));
 				}
 		
 				m_useTcp.Value = value;
 		
-				if( Event_UseTcpChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_UseTcpChanged, this, new ValueChangeEvent(m_useTcp.Name, oldValue, value));
+				if( EventUseTcpChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventUseTcpChanged, this, new ValueChangeEvent(m_useTcp.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventUseTcpChanging { add { ValueChangeHandler oldDelegate, c = Event_UseTcpChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseTcpChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_UseTcpChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseTcpChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventUseTcpChanged { add { ValueChangeHandler oldDelegate, c = Event_UseTcpChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseTcpChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_UseTcpChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_UseTcpChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventUseTcpChanging;
+		public event ValueChangeHandler EventUseTcpChanged;
 	
 		[SerializableProperty]
 		[Help("Optimize TCP queries by sending multiple ones in the same message")]
@@ -303,19 +297,19 @@ namespace Ixlevik.Valdelin.StackManager
 				InitOnce();
 				object oldValue = m_optimizeTcp.Value; 
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_OptimizeTcpChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_OptimizeTcpChanging(this, new ValueChangeEvent(m_optimizeTcp.Name, oldValue, value));
+				if( EventOptimizeTcpChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventOptimizeTcpChanging(this, new ValueChangeEvent(m_optimizeTcp.Name, oldValue, value));
 				}
 		
 				m_optimizeTcp.Value = value;
 		
-				if( Event_OptimizeTcpChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_OptimizeTcpChanged, this, new ValueChangeEvent(m_optimizeTcp.Name, oldValue, value));
+				if( EventOptimizeTcpChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventOptimizeTcpChanged, this, new ValueChangeEvent(m_optimizeTcp.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventOptimizeTcpChanging { add { ValueChangeHandler oldDelegate, c = Event_OptimizeTcpChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_OptimizeTcpChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_OptimizeTcpChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_OptimizeTcpChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventOptimizeTcpChanged { add { ValueChangeHandler oldDelegate, c = Event_OptimizeTcpChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_OptimizeTcpChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_OptimizeTcpChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_OptimizeTcpChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventOptimizeTcpChanging;
+		public event ValueChangeHandler EventOptimizeTcpChanged;
 	
 		[Help("DNS server IP address")]
 		[DefaultValue("192.168.0.1")]
@@ -332,19 +326,19 @@ namespace Ixlevik.Valdelin.StackManager
 				// equal to the current one raises no events, and null is compared like any other
 				// value.
 				if ( object.Equals(oldValue, value) )  return;
-				if( Event_ServerIpChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
-					Event_ServerIpChanging(this, new ValueChangeEvent(m_serverIp.Name, oldValue, value));
+				if( EventServerIpChanging != null && !ExecContext.CurrentContext.DisableEvents ) {
+					EventServerIpChanging(this, new ValueChangeEvent(m_serverIp.Name, oldValue, value));
 				}
 		
 				m_serverIp.Value = value;
 		
-				if( Event_ServerIpChanged != null ) {
-					ExecContext.CurrentContext.ProcessEvent(Event_ServerIpChanged, this, new ValueChangeEvent(m_serverIp.Name, oldValue, value));
+				if( EventServerIpChanged != null ) {
+					ExecContext.CurrentContext.ProcessEvent(EventServerIpChanged, this, new ValueChangeEvent(m_serverIp.Name, oldValue, value));
 				}
 			}
 		}
-		public event ValueChangeHandler EventServerIpChanging { add { ValueChangeHandler oldDelegate, c = Event_ServerIpChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ServerIpChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_ServerIpChanging; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ServerIpChanging, newDelegate, oldDelegate); } while (c != oldDelegate); } }
-		public event ValueChangeHandler EventServerIpChanged { add { ValueChangeHandler oldDelegate, c = Event_ServerIpChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Combine(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ServerIpChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } remove { ValueChangeHandler oldDelegate, c = Event_ServerIpChanged; do { oldDelegate = c; ValueChangeHandler newDelegate = ( ValueChangeHandler)Delegate.Remove(oldDelegate, value); c = System.Threading.Interlocked.CompareExchange<ValueChangeHandler>(ref Event_ServerIpChanged, newDelegate, oldDelegate); } while (c != oldDelegate); } }
+		public event ValueChangeHandler EventServerIpChanging;
+		public event ValueChangeHandler EventServerIpChanged;
 	
 		/// <summary>
 		/// The static lookup returns null for a fingerprint that is not in the table, because the
@@ -402,28 +396,5 @@ namespace Ixlevik.Valdelin.StackManager
 		protected PropertyBool m_useTcp;
 		protected PropertyBool m_optimizeTcp;
 		protected PropertyString m_serverIp;
-
-		/// <summary>
-		/// The handler fields are written only through the compare-and-exchange accessors above.
-		/// The setters read each field once for the null check and again when invoking it.
-		/// </summary>
-		private ValueChangeHandler Event_ResolveDnsChanging;
-		private ValueChangeHandler Event_ResolveDnsChanged;
-		private ValueChangeHandler Event_IsClassicNaptrChanging;
-		private ValueChangeHandler Event_IsClassicNaptrChanged;
-		private ValueChangeHandler Event_UseEdnsChanging;
-		private ValueChangeHandler Event_UseEdnsChanged;
-		private ValueChangeHandler Event_EdnsReceiveBufferSizeChanging;
-		private ValueChangeHandler Event_EdnsReceiveBufferSizeChanged;
-		private ValueChangeHandler Event_CacheRepliesChanging;
-		private ValueChangeHandler Event_CacheRepliesChanged;
-		private ValueChangeHandler Event_UseAdditionalRecordsChanging;
-		private ValueChangeHandler Event_UseAdditionalRecordsChanged;
-		private ValueChangeHandler Event_UseTcpChanging;
-		private ValueChangeHandler Event_UseTcpChanged;
-		private ValueChangeHandler Event_OptimizeTcpChanging;
-		private ValueChangeHandler Event_OptimizeTcpChanged;
-		private ValueChangeHandler Event_ServerIpChanging;
-		private ValueChangeHandler Event_ServerIpChanged;
 	}
 }
