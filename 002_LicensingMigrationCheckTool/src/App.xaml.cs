@@ -65,7 +65,7 @@ namespace LicensingMigrationCheckTool
             {
                 Console.WriteLine("If the machine is migrated -> exit and continue with normal installation");
 				LOGGER.WriteMessage($"Exiting with code = <{Enum.GetName(typeof(returnCodes), LICENSE_SERVER_IS_MIGRATED)}> ...");
-				Environment.Exit(0);
+				Environment.Exit((int)returnCodes.kHostMigrated);
 			}
 
 			// NeedsMigration returns false when neither license folder holds a .lic file, so a

@@ -298,9 +298,9 @@ namespace Ixlevik.Valdelin.StackManager
                 lIMCmd.Add(removeProtocolHandler.wrapRequestTag());
 
                 /* Remove the protocol in Protocol Server */
-                IMDirective loadProtocolOnPort = new IMDirective(this.PluginType, port, "ixim-unload-protocol");
-                loadProtocolOnPort.addTagLn("protocol-id", im_ProvideIdForStacking(port));
-                lIMCmd.Add(loadProtocolOnPort.wrapRequestTag());
+                IMDirective unloadProtocolOnPort = new IMDirective(this.PluginType, port, "ixim-unload-protocol");
+                unloadProtocolOnPort.addTagLn("protocol-id", im_ProvideIdForStacking(port));
+                lIMCmd.Add(unloadProtocolOnPort.wrapRequestTag());
             }
             PortGroup.IMExec.ApplyIMDirectives(lIMCmd);
 

@@ -31,15 +31,15 @@ namespace Ixlevik.Valdelin.StackManager
 		/// </summary>
 		public SM_DNSRangeSkeleton()
 		{
-			m_resolveDns	= new PropertyBool((ServerObjectBase) this, "resolveDns");
-			m_isClassicNaptr	= new PropertyBool((ServerObjectBase) this, "isClassicNaptr");
-			m_useEdns	= new PropertyBool((ServerObjectBase) this, "useEdns");
-			m_ednsReceiveBufferSize	= new PropertyInt((ServerObjectBase) this, "ednsReceiveBufferSize");
-			m_cacheReplies	= new PropertyBool((ServerObjectBase) this, "cacheReplies");
-			m_useAdditionalRecords	= new PropertyBool((ServerObjectBase) this, "useAdditionalRecords");
-			m_useTcp	= new PropertyBool((ServerObjectBase) this, "useTcp");
-			m_optimizeTcp	= new PropertyBool((ServerObjectBase) this, "optimizeTcp");
-			m_serverIp	= new PropertyString((ServerObjectBase) this, "serverIp");
+			m_resolveDns	= new PropertyBool(this, "resolveDns");
+			m_isClassicNaptr	= new PropertyBool(this, "isClassicNaptr");
+			m_useEdns	= new PropertyBool(this, "useEdns");
+			m_ednsReceiveBufferSize	= new PropertyInt(this, "ednsReceiveBufferSize");
+			m_cacheReplies	= new PropertyBool(this, "cacheReplies");
+			m_useAdditionalRecords	= new PropertyBool(this, "useAdditionalRecords");
+			m_useTcp	= new PropertyBool(this, "useTcp");
+			m_optimizeTcp	= new PropertyBool(this, "optimizeTcp");
+			m_serverIp	= new PropertyString(this, "serverIp");
 		}
 
 		/// <summary>

@@ -21,7 +21,7 @@ namespace Ixlevik.LMnext.ILU
             {
                 if (String.Compare(e.Args[i], "-migrationHelp", true) == 0)
                 {
-                    licenseManager.StartMigationHelp();
+                    licenseManager.StartMigrationHelp();
                     return;
                 }
                 if (String.Compare(e.Args[i], "-migrationReport", true) == 0)

@@ -477,13 +477,13 @@ namespace Ixlevik.LMnext.ILU.ViewModel
         {
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(testFRConnectivityDoWork);
-            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(deactivateteLicenseCommandCompleted);
+            worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(deactivateLicenseCommandCompleted);
             worker.RunWorkerAsync();
             this.showFRConnectivityTestWindow();
 
         }
 
-        private void deactivateteLicenseCommandCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void deactivateLicenseCommandCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.closeFRConnectivityTestWindow();
             FrConnectionResult res = (FrConnectionResult)e.Result;            
@@ -853,7 +853,7 @@ namespace Ixlevik.LMnext.ILU.ViewModel
             ShowManagerWindowAction();
         }
 
-        public void StartMigationHelp()
+        public void StartMigrationHelp()
         {
             showMigrationWindow(true);
         }
