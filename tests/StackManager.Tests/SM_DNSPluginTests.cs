@@ -57,7 +57,7 @@ public class SM_DNSPluginTests
 	}
 
 	[Fact]
-	public void Job7_LoadingRegistersPluginAndPortGroupData()
+	public void LoadingRegistersPluginAndPortGroupData()
 	{
 		SM_DNSPlugin dns = (SM_DNSPlugin)Activator.CreateInstance(SMSession.FindPlugin("SM_DNS"));
 		m_group.Add(dns, m_l2);
@@ -67,7 +67,7 @@ public class SM_DNSPluginTests
 	}
 
 	[Fact]
-	public void Job8_ValidateConfigureClearDeconfigure()
+	public void ValidateConfigureClearDeconfigure()
 	{
 		SM_DNSPlugin dns = AddDns(4, 2);
 		m_group.Validate();
@@ -93,7 +93,7 @@ public class SM_DNSPluginTests
 	}
 
 	[Fact]
-	public void Job9_StatsConfigHasSubrangesOfEnabledResolvingRanges()
+	public void StatsConfigHasSubrangesOfEnabledResolvingRanges()
 	{
 		SM_DNSPlugin dns = AddDns(4, 2, 2);
 		dns.dnsRangeList[1].resolveDns = true;
@@ -109,7 +109,7 @@ public class SM_DNSPluginTests
 	}
 
 	[Fact]
-	public void Job10_SettingsKeepDefaultsAndRaiseEventsOnChange()
+	public void SettingsKeepDefaultsAndRaiseEventsOnChange()
 	{
 		SM_DNSRange range = new SM_DNSRange();
 		Assert.Equal(new object[] { false, true, false, 1280L, false, true, false, true, "192.168.0.1" },
@@ -128,7 +128,7 @@ public class SM_DNSPluginTests
 	}
 
 	[Fact]
-	public void Job11_HandsOnToIpAncestorAndL2Parent()
+	public void HandsOnToIpAncestorAndL2Parent()
 	{
 		SM_DNSPlugin dns = AddDns(3, 2);
 		IpV4V6Plugin ip = (IpV4V6Plugin)dns.GetParent();
@@ -144,7 +144,7 @@ public class SM_DNSPluginTests
 	}
 
 	[Fact]
-	public void Job12_ClientCreatesAndEditsThroughTransactionContext()
+	public void ClientCreatesAndEditsThroughTransactionContext()
 	{
 		TransactionContext context = new TransactionContext();
 		Client.SM_DNSPlugin plugin = Client.SM_DNSPlugin._Create(context);
