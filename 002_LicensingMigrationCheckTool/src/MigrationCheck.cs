@@ -42,7 +42,7 @@ namespace LicensingMigrationCheckTool
         {
             string migrationFile = getMigrationFileLocation();
 			bool isHostMigrated = false;
-			bool needsToRehostChasis;
+			bool needsToRehostChassis;
 			if (!string.IsNullOrEmpty(getMigrationFileLocation()))
 			{
 				try
@@ -75,11 +75,11 @@ namespace LicensingMigrationCheckTool
                 }
 			}
 
-			needsToRehostChasis = isChassisRehostingNeeded();
-			App.LOGGER.WriteMessage($"Host migrated = {isHostMigrated}, chassis rehosting needed = {needsToRehostChasis}, returning = {isHostMigrated || needsToRehostChasis }");
+			needsToRehostChassis = isChassisRehostingNeeded();
+			App.LOGGER.WriteMessage($"Host migrated = {isHostMigrated}, chassis rehosting needed = {needsToRehostChassis}, returning = {isHostMigrated || needsToRehostChassis }");
 			bool retVal = isHostMigrated;
 			if (isHostMigrated)
-				retVal = !needsToRehostChasis;
+				retVal = !needsToRehostChassis;
 			return retVal;
 		}
 
